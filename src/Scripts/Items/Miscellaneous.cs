@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Miscellaneois : Item
+{
+    public override void Attack()
+    {
+        Throw();
+    }
+}

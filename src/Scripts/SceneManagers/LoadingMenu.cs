@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class LoadingMenu : MonoBehaviour
+{
+    private bool hasUpdated = false;
+    private void Update()
+    {
+        if (!hasUpdated)
+        {
+            hasUpdated = true;
+            SceneManager.LoadingCallback();
+        }
+    }
+}
