@@ -10,6 +10,7 @@ public class EnemyAnimationManager : MonoBehaviour
 
     private void Awake()
     {
+        animator = GetComponent<Animator>();
         enemyTransform.GetComponent<Damageable>().OnDeath += TriggerDeathAnimation;
         enemyTransform.GetComponent<Damageable>().OnHit += TriggerStunAnimation;
 
