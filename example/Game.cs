@@ -51,7 +51,7 @@ public class Game
 
         Engine.RunStartupMethods(typeof(InputManager).Assembly);
         UnityEngine.SceneManagement.SceneManager.LoadScene("MainMenu");
-        Frames(2);
+        Frames(1);
     }
 
     private ItemSO ItemAsset<T>(string name, GameObject bullet, WeaponSO weaponSO) where T : Item
