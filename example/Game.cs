@@ -93,13 +93,13 @@ public class Game
         Add<BoxCollider>(Make("Floor", null, 0, -0.5f, 0, Terrain), "size", new Vector3(100, 1, 100));
         Add<BoxCollider>(Make("Wall", null, 0, 2, 10, Terrain), "size", new Vector3(30, 4, 1));
 
-        GameObject player = Make("Player", null, 0, 1, 0, PlayerLayer);
-        player.AddComponent<CharacterController>();
+        GameObject player = Make("Player", null, 0, 0, 0, PlayerLayer);
+        Add<CharacterController>(player, "center", new Vector3(0, 1, 0));
         player.AddComponent<Player>();
-        GameObject camera = Make("Camera", player, 0, 0.6f, 0);
+        GameObject camera = Make("Camera", player, 0, 1.6f, 0);
         camera.AddComponent<Camera>();
         camera.AddComponent<CameraController>();
-        Add<PlayerMovement>(player, "groundCheck", Make("GroundCheck", player, 0, -1, 0).transform, "groundMask", Mask(Terrain));
+        Add<PlayerMovement>(player, "groundCheck", Make("GroundCheck", player).transform, "groundMask", Mask(Terrain));
         Add<ItemHolder>(player, "itemContainer", Make("ItemContainer", camera, 0.3f, -0.3f, 0.5f).transform, "itemCenter", Make("ItemCenter", camera, 0, -0.1f, 0.8f).transform);
         Add<PlayerInteract>(player, "cameraTransform", camera.transform, "itemLayer", Mask(ItemLayer), "enemyLayer", Mask(EnemyLayer));
 
@@ -129,7 +129,7 @@ public class Game
         GameObject enemy = Make(name, null, x, 0, z, EnemyLayer);
         Add<CapsuleCollider>(enemy, "center", new Vector3(0, 1, 0));
         enemy.AddComponent<NavMeshAgent>();
-        Add<ItemHolder>(enemy, "itemContainer", Make("ItemContainer", enemy, 0.4f, 1, 0.3f).transform, "itemCenter", Make("ItemCenter", enemy, 0, 0.5f, 0.3f).transform);
+        Add<ItemHolder>(enemy, "itemContainer", Make("ItemContainer", enemy, 0.4f, 1, 0.3f).transform, "itemCenter", Make("ItemCenter", enemy, 0, 1.2f, 0.3f).transform);
         GameObject label = Make("State", enemy, 0, 2.5f, 0);
         Add<Enemy>(enemy, "isStatic", isStatic, "showStateText", true, "stateTextContainer", label.transform, "stateText", Text(label, name + " state", ""),
             "itemSO", itemSO, "itemLayer", Mask(ItemLayer), "playerLayer", Mask(PlayerLayer));

@@ -16,9 +16,9 @@ public class PlayerTests : GameTest
         Assert.InRange(moved.magnitude, 2f, 2.3f);
         Assert.True(Vector3.Dot(moved.normalized, forward) > 0.99f);
         Run("press space", "wait 0.2");
-        Assert.True(Player.position.y > 2);
+        Assert.True(Player.position.y > 1);
         Run("release space", "wait 1.5");
-        Assert.InRange(Player.position.y, 1f, 1.1f);
+        Assert.InRange(Player.position.y, 0f, 0.1f);
     }
 
     [Fact]
@@ -32,7 +32,7 @@ public class PlayerTests : GameTest
             game.Frames(1);
             peak = Math.Max(peak, Player.position.y);
         }
-        Assert.InRange(peak, 3f, 4f);
+        Assert.InRange(peak, 2f, 3f);
     }
 
     [Fact]
@@ -113,7 +113,7 @@ public class PlayerTests : GameTest
         Assert.Equal(CursorLockMode.None, Cursor.lockState);
         Assert.True(Visible("Pause panel"));
         Run("press w", "wait 0.2", "release w", "mouse 0 -100", "press t", "release t");
-        Assert.Equal(new Vector3(0, 1, 0), Player.position);
+        Assert.Equal(Vector3.zero, Player.position);
         Assert.Equal(0, Camera.forward.y, 3);
         Assert.Equal(0, Time.timeScale);
         Run("click Continue");
