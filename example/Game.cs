@@ -207,7 +207,7 @@ public class Game
 
     private static float Number(string text) => float.Parse(text, CultureInfo.InvariantCulture);
 
-    // What a person sees: the scene, the visible texts, buttons, sliders and HUD elements, the player and the enemies.
+    // What a person sees: the scene, the visible texts, buttons, sliders and HUD elements, the player, the items and bullets, the enemies.
     public string Screen()
     {
         StringBuilder screen = new StringBuilder($"Scene: {UnityEngine.SceneManagement.SceneManager.GetActiveScene().name} (time scale {Time.timeScale}, cursor {Cursor.lockState})\n");
@@ -221,8 +221,10 @@ public class Game
             else if (o.TryGetComponent(out Player _))
             {
                 Vector3 look = o.transform.GetChild(0).rotation.eulerAngles;
-                screen.AppendLine($"  Player at {o.transform.position}, looking {look.y:0} degrees around, {(look.x > 180 ? look.x - 360 : look.x):0} down, holding {holding}");
+                screen.AppendLine($"  Player at {o.transform.position}, looking {Math.Round(look.y) % 360 + 0} degrees around, {Math.Round(look.x > 180 ? look.x - 360 : look.x) + 0} down, holding {holding}");
             }
+            else if (o.TryGetComponent(out Item loose) && !loose.HasItemParent()) screen.AppendLine($"  {o.name} at {o.transform.position}");
+            else if (o.TryGetComponent(out Bullet _)) screen.AppendLine($"  Bullet at {o.transform.position}");
             else if (o.TryGetComponent(out Enemy _))
             {
                 Animator animator = o.transform.GetChild(3).GetComponent<Animator>();
