@@ -10,7 +10,7 @@ namespace UnityEngine.InputSystem
     public class InputBinding
     {
         public string name, path, overridePath;
-        public bool isComposite, isPartOfComposite;
+        public bool isComposite;
         public string effectivePath => overridePath ?? path;
 
         public string ToDisplayString()
@@ -24,13 +24,13 @@ namespace UnityEngine.InputSystem
 
     public class InputAction
     {
-        public struct CallbackContext { public InputAction action; }
+        public struct CallbackContext { }
         public struct CompositeSyntax
         {
             internal InputAction action;
             public CompositeSyntax With(string name, string binding)
             {
-                action.bindingList.Add(new InputBinding { name = name, path = binding, isPartOfComposite = true });
+                action.bindingList.Add(new InputBinding { name = name, path = binding });
                 return this;
             }
         }
@@ -77,9 +77,9 @@ namespace UnityEngine.InputSystem
             if (value != Vector2.zero && value != old)
             {
                 performedFrame = Time.frameCount;
-                performed?.Invoke(new CallbackContext { action = this });
+                performed?.Invoke(new CallbackContext());
             }
-            else if (value == Vector2.zero && old != Vector2.zero) canceled?.Invoke(new CallbackContext { action = this });
+            else if (value == Vector2.zero && old != Vector2.zero) canceled?.Invoke(new CallbackContext());
         }
 
         public RebindingOperation PerformInteractiveRebinding(int bindingIndex) => new RebindingOperation { action = this, bindingIndex = bindingIndex };

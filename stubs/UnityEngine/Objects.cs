@@ -76,7 +76,6 @@ namespace UnityEngine
         public Quaternion localRotation = Quaternion.identity;
 
         public Transform parent => parentTransform;
-        public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public Vector3 position
         {
@@ -211,8 +210,7 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-        public void Play() => isPlaying = true;
+        public void Play() { }
     }
 
     public class MeshRenderer : Component

@@ -83,7 +83,6 @@ namespace UnityEngine
     {
         public Collider collider;
         public Vector3 point;
-        public float distance;
         public Transform transform => collider.attachedRigidbody?.transform ?? collider.transform;
     }
 
@@ -137,7 +136,7 @@ namespace UnityEngine
                 float t = Cast(origin, unit, collider.Min, collider.Max);
                 if (t < 0 || t > nearest) continue;
                 nearest = t;
-                hitInfo = new RaycastHit { collider = collider, distance = t, point = origin + unit * t };
+                hitInfo = new RaycastHit { collider = collider, point = origin + unit * t };
             }
             return hitInfo.collider != null;
         }
