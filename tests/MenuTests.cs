@@ -75,7 +75,7 @@ public class MenuTests : GameTest
     [Fact]
     public void DefaultsRestoreKeysAndSensitivitiesAndSaveThem()
     {
-        Run("click Settings", "click Forward", "press i", "release i", "slide SensitivityX 0.9", "click Defaults");
+        Run("click Settings", "click Forward", "press i", "release i", "slide SensitivityX 0.9", "click Back", "click Settings", "click Defaults");
         Assert.Equal("W", Text("Forward key"));
         Assert.Contains("SensitivityX: 0.50", game.Screen());
         Restart();

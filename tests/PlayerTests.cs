@@ -138,6 +138,8 @@ public class PlayerTests : GameTest
     {
         Run("press t", "release t");
         Assert.Equal(0.2f, Time.timeScale);
+        Run("press escape", "release escape", "click Continue");
+        Assert.Equal(0.2f, Time.timeScale);
         Run("press t", "release t");
         Assert.Equal(1, Time.timeScale);
 
