@@ -52,10 +52,11 @@ namespace UnityEngine
         // Moves the transform, axis by axis, up to the colliders without a rigidbody that stand in the way.
         public void Move(Vector3 motion)
         {
+            Collider[] others = Physics.Colliders(~0).Where(c => c != this && c.attachedRigidbody == null).ToArray();
             for (int axis = 0; axis < 3; axis++)
             {
                 float distance = motion[axis];
-                foreach (Collider other in Physics.Colliders(~0).Where(c => c != this && c.attachedRigidbody == null))
+                foreach (Collider other in others)
                 {
                     Vector3 min = Min, max = Max, step = Vector3.zero;
                     step[axis] = distance;
@@ -169,7 +170,11 @@ namespace UnityEngine
                 if (own.Length > 0)
                 {
                     Vector3 min = own[0].Min, max = own[0].Max;
-                    foreach (Collider c in own) for (int i = 0; i < 3; i++) { min[i] = Math.Min(min[i], c.Min[i]); max[i] = Math.Max(max[i], c.Max[i]); }
+                    foreach (Collider c in own)
+                    {
+                        Vector3 colliderMin = c.Min, colliderMax = c.Max;
+                        for (int i = 0; i < 3; i++) { min[i] = Math.Min(min[i], colliderMin[i]); max[i] = Math.Max(max[i], colliderMax[i]); }
+                    }
                     Vector3 middle = (min + max) / 2, half = (max - min) / 2;
                     foreach (Collider other in Colliders(~0).Where(c => !own.Contains(c) && c.attachedRigidbody != body))
                     {
