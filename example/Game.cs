@@ -38,7 +38,7 @@ public class Game
         });
         pistol = ItemAsset<Weapon>("Pistol", bullet, new WeaponSO { fireRate = 0.3f, spread = 0.5f, bulletSpeed = 40, maxAmmo = 6, horizontalSpin = 0.1f, verticalSpin = 0.05f, holdPosition = new Vector3(0.4f, 1, 0.3f) });
         shotgun = ItemAsset<Weapon>("Shotgun", bullet, new WeaponSO { fireRate = 1, burstCount = 2, timeBetweenBurstBullets = 0.1f, bulletsPerShot = 5, spread = 4, bulletSpeed = 30, maxAmmo = 20, horizontalSpin = 0.1f, verticalSpin = 0.05f, holdPosition = new Vector3(0.4f, 1, 0.3f) });
-        mug = ItemAsset<Miscellaneois>("Mug", null, null);
+        mug = ItemAsset<Miscellaneous>("Mug", null, null);
 
         Engine.RegisterScene("MainMenu", BuildMainMenu);
         Engine.RegisterScene("LoadingMenu", () => { Make("LoadingMenu").AddComponent<LoadingMenu>(); Text(null, "Loading", "Loading..."); });

@@ -14,7 +14,7 @@ public class EnemyTests : GameTest
         Click();
         Assert.Contains("Punching!", log.ToString());
         Assert.Contains("Enemy hit!", log.ToString());
-        Assert.Contains("Stunned", AnimatorOf("Enemy static").triggers);
+        Assert.Single(AnimatorOf("Enemy static").triggers, "Stunned");
         Run("wait 0.5");
         Click();
         Run("wait 0.5");

@@ -42,6 +42,10 @@ public class PlayerTests : GameTest
         Assert.Equal(-1, Camera.forward.y, 3);
         Run("mouse 100 0");
         Assert.InRange(Player.rotation.eulerAngles.y, 10, 90);
+        for (int i = 0; i < 10; i++) Run("mouse 20 0");
+        Assert.InRange(Player.rotation.eulerAngles.y, 135, 150);
+        for (int i = 0; i < 10; i++) Run("mouse -40 0");
+        Assert.InRange(Player.rotation.eulerAngles.y, 320, 335);
     }
 
     [Fact]
@@ -50,6 +54,12 @@ public class PlayerTests : GameTest
         Assert.False(Visible("Pickup text"));
         Run("mouse 0 -115", "wait 0.1");
         Assert.True(Visible("Pickup text") && Visible("Pickup icon"));
+        Run("mouse 0 115", "wait 0.1");
+        Assert.False(Visible("Pickup text"));
+        Click();
+        Assert.Null(Holding("Player"));
+        Assert.Contains("Enemy hit!", log.ToString());
+        Run("mouse 0 -115", "wait 0.1");
         Click();
         Assert.Equal("Pistol", Holding("Player"));
         Assert.True(Visible("Item crosshair"));

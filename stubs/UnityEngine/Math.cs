@@ -133,6 +133,11 @@ namespace UnityEngine
         public static float Max(float a, float b) => Math.Max(a, b);
         public static float Clamp(float value, float min, float max) => Math.Clamp(value, min, max);
         public static float Lerp(float a, float b, float t) => a + (b - a) * Math.Clamp(t, 0f, 1f);
+        public static float LerpAngle(float a, float b, float t)
+        {
+            float delta = ((b - a) % 360f + 540f) % 360f - 180f;
+            return a + delta * Math.Clamp(t, 0f, 1f);
+        }
     }
 
     public static class Random

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class Miscellaneois : Item
+public class Miscellaneous : Item
 {
     public override void Attack()
     {

@@ -57,19 +57,15 @@ public class PlayerInteract : MonoBehaviour
 
     private void UpdateSelectedItem()
     {
-        if(Physics.Raycast(cameraTransform.position, cameraTransform.forward, out RaycastHit hit, interactDistance))
+        if(Physics.Raycast(cameraTransform.position, cameraTransform.forward, out RaycastHit hit, interactDistance)
+            && (1 << hit.transform.gameObject.layer & itemLayer) != 0
+            && hit.transform.TryGetComponent<Item>(out Item item) && !item.HasItemParent())
         {
-            if((1 << hit.transform.gameObject.layer & itemLayer) == 0) return;
-
-            if(hit.transform.TryGetComponent<Item>(out Item item))
+            selectedItem = item;  
+            OnItemSelected?.Invoke(this, new EventArgsOnItemSelected
             {
-                if(item.HasItemParent()) return;
-                selectedItem = item;  
-                OnItemSelected?.Invoke(this, new EventArgsOnItemSelected
-                {
-                    item = selectedItem
-                });
-            }
+                item = selectedItem
+            });
         }else if(selectedItem != null){
             selectedItem = null;
             OnItemSelected?.Invoke(this, new EventArgsOnItemSelected

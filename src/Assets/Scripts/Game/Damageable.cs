@@ -30,8 +30,6 @@ public class Damageable : MonoBehaviour
     {
         enemy.Stun();
 
-        OnHit?.Invoke(this, EventArgs.Empty);
-
         enemy.Throw();
 
         health--;

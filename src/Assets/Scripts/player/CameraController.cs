@@ -48,7 +48,7 @@ public class CameraController : MonoBehaviour
         xRotation -= mouseY;
         xRotation = Mathf.Clamp(xRotation, -90f, 90f);
 
-        float HypotheticalYRotation = Mathf.Lerp(player.rotation.y, yRotation, 0.5f);
+        float HypotheticalYRotation = Mathf.LerpAngle(player.rotation.eulerAngles.y, yRotation, 0.5f);
 
         player.rotation = Quaternion.Euler(0, HypotheticalYRotation, 0);
         transform.rotation = Quaternion.Euler(xRotation, HypotheticalYRotation, 0);
