@@ -136,7 +136,7 @@ namespace UnityEngine
         public static float LerpAngle(float a, float b, float t)
         {
             float delta = ((b - a) % 360f + 540f) % 360f - 180f;
-            return a + delta * Math.Clamp(t, 0f, 1f);
+            return Lerp(a, a + delta, t);
         }
     }
 
