@@ -15,7 +15,7 @@ public class Bullet : MonoBehaviour
     private Rigidbody rb;
     private float bulletLifeTimer;
 
-    private List<GameObject> ingoredColliders = new List<GameObject>();
+    private List<GameObject> ignoredColliders = new List<GameObject>();
 
     private void Awake()
     {
@@ -32,16 +32,16 @@ public class Bullet : MonoBehaviour
 
         if (bulletLifeTimer <= 0)
         {
-            DestorySelf();
+            DestroySelf();
         }
     }
 
-    public void AddIgnoredCollider(GameObject item) { ingoredColliders.Add(item); }
-    public void AddIgnoredCollider(List<GameObject> bulletList) { ingoredColliders.AddRange(bulletList); }
+    public void AddIgnoredCollider(GameObject item) { ignoredColliders.Add(item); }
+    public void AddIgnoredCollider(List<GameObject> bulletList) { ignoredColliders.AddRange(bulletList); }
 
     private void OnCollisionEnter(Collision collision)
     {
-        if (ingoredColliders.Contains(collision.gameObject)) return;
+        if (ignoredColliders.Contains(collision.gameObject)) return;
 
         if(collision.gameObject.layer == LayerMask.NameToLayer("Terrain"))
         {
@@ -57,13 +57,13 @@ public class Bullet : MonoBehaviour
             {
                 player.Die();
             }
-            DestorySelf();
+            DestroySelf();
         }
     }
 
     private void Freeze() {rb.isKinematic = true;}
 
-    private void DestorySelf()
+    private void DestroySelf()
     {
         StartCoroutine(DestroySelfCR());
     }
