@@ -226,7 +226,7 @@ public static class InputManager
             .Start();
     }
 
-    public static void RestoreToDefultBinding(Binding binding)
+    public static void RestoreToDefaultBinding(Binding binding)
     {
         inputActions.Player.Disable();
 
@@ -271,10 +271,10 @@ public static class InputManager
 
     public static void ResetKeyBinds()
     {
-        RestoreToDefultBinding(Binding.Move_Forward);
-        RestoreToDefultBinding(Binding.Move_Backward);
-        RestoreToDefultBinding(Binding.Move_Left);
-        RestoreToDefultBinding(Binding.Move_Right);
-        RestoreToDefultBinding(Binding.Jump);
+        RestoreToDefaultBinding(Binding.Move_Forward);
+        RestoreToDefaultBinding(Binding.Move_Backward);
+        RestoreToDefaultBinding(Binding.Move_Left);
+        RestoreToDefaultBinding(Binding.Move_Right);
+        RestoreToDefaultBinding(Binding.Jump);
     }
 }
