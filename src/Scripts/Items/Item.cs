@@ -40,15 +40,15 @@ public abstract class Item : MonoBehaviour
 
     public void SetItemParent(ItemHolder itemHolder)
     {
-        Transform itemContainter;
+        Transform itemContainer;
 
         if (itemHolder != null)
         {
-            itemContainter = itemHolder.GetItemContainer();
+            itemContainer = itemHolder.GetItemContainer();
         }
         else
         {
-            itemContainter = null;
+            itemContainer = null;
         }
 
 
@@ -64,7 +64,7 @@ public abstract class Item : MonoBehaviour
         }
 
 
-        if (itemContainter == null)
+        if (itemContainer == null)
         {
             Drop(itemHolder);
         }
