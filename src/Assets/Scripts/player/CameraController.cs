@@ -48,10 +48,10 @@ public class CameraController : MonoBehaviour
         xRotation -= mouseY;
         xRotation = Mathf.Clamp(xRotation, -90f, 90f);
 
-        float HypotheticalYRotation = Mathf.LerpAngle(player.rotation.eulerAngles.y, yRotation, 0.5f);
+        float smoothedYRotation = Mathf.LerpAngle(player.rotation.eulerAngles.y, yRotation, 0.5f);
 
-        player.rotation = Quaternion.Euler(0, HypotheticalYRotation, 0);
-        transform.rotation = Quaternion.Euler(xRotation, HypotheticalYRotation, 0);
+        player.rotation = Quaternion.Euler(0, smoothedYRotation, 0);
+        transform.rotation = Quaternion.Euler(xRotation, smoothedYRotation, 0);
     }
     public void SetSensitivity(Vector2 sensitivity)
     {
